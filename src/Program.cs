@@ -494,8 +494,9 @@ namespace ImportAndMergeFendavexDatabases
                 MoveFolders.ToSource();
                 Console.WriteLine(@"Step 3. Read the destination patients in to memory.");
                 MoveFolders.FromDestination();
+                // Blank destination patients are kept so that the highest id below counts them.
                 Dictionary<PatientMatchData, List<int>> destPats =
-                    ReadPatientMatchData();
+                    ReadPatientMatchData(false);
                 int destMaxId =
                     destPats.Max(// ReSharper disable PossibleMultipleEnumeration
                                  kvp => kvp.Value.Max()

@@ -83,7 +83,8 @@ namespace ImportAndMergeFendavexDatabases.Tests
                                    Id = 10, Surname = "Smith", Firstname = "John",
                                    DateOfBirth = new DateTime(1970, 1, 1), MedicareNumber = "2123 45670 1"
                                },
-                               new PatientData { Id = 20, Surname = "Jones", Firstname = "Kim" });
+                               // The highest id, with every match field blank.
+                               new PatientData { Id = 20 });
                     Server.Add(new Patient2Table(), new Patient2Data { PatientId = 10 }, new Patient2Data { PatientId = 20 });
                     Server.Add(new AccountTable(), new AccountData { Id = 30 }, new AccountData { Id = 40 });
                     Server.Add(new ProviderTable(), new ProviderData { Index = 1 }, new ProviderData { Index = 2 });
