@@ -17,14 +17,14 @@ namespace ImportAndMergeFendavexDatabases {
             get { return new PatientMatchData(string.Empty, string.Empty, DateTime.MinValue, string.Empty, string.Empty ); }
         }
 
-        public PatientMatchData(string surname, string firstname, DateTime dOB, string medicareCard, string dVACard) {
+        public PatientMatchData(string surname, string firstname, DateTime dob, string medicareCard, string dvaCard) {
             // Null inputs become empty before cleaning, so punctuation and spacing never affect a
             // match.
             this.Surname = (surname ?? string.Empty).RemoveNonAlphaNumericCharacters();
             this.Firstname = (firstname ?? string.Empty).RemoveNonAlphaNumericCharacters();
-            this.DOB = dOB ;
+            this.DOB = dob ;
             this.MedicareCard = new APS.Objects.MedicareCard( medicareCard ?? string.Empty).ToString().RemoveNonAlphaNumericCharacters();
-            this.DVACard = (dVACard ?? string.Empty).RemoveNonAlphaNumericCharacters();
+            this.DVACard = (dvaCard ?? string.Empty).RemoveNonAlphaNumericCharacters();
         }
         public bool Equals(PatientMatchData other) {
             if (object.ReferenceEquals(other, null)) return false;

@@ -187,12 +187,12 @@ namespace ImportAndMergeFendavexDatabases
                     {
                         using (var accTable = new AccountTable())
                         {
-                            foreach (var kvp
+                            foreach (var setPatData
                                      in
                                      newPatientData)
                             {
-                                PatientData patData = kvp.Item1;
-                                Patient2Data pat2Data = kvp.Item2;
+                                PatientData patData = setPatData.Item1;
+                                Patient2Data pat2Data = setPatData.Item2;
 
                                 var accData =
                                     Patient.GenerateAccountDataFromPatientData(patData);
@@ -259,7 +259,7 @@ namespace ImportAndMergeFendavexDatabases
 
         /// <param name="newProvDatas">ProviderData with updated indices.</param>
         /// <param name="newProvPracDatas">
-        /// ProvicerPracticeData with updated indices to match newProvDatas.
+        /// ProviderPracticeData with updated indices to match newProvDatas.
         /// </param>
         private static void AppendNewProviderPractices(List<ProviderData> newProvDatas,
                                                        List<ProviderPracticeData>
@@ -349,9 +349,9 @@ namespace ImportAndMergeFendavexDatabases
             {
                 using (var refTable = new ReferrerTable())
                 {
-                    foreach (var referralData in newReferrers)
+                    foreach (var referrerData in newReferrers)
                     {
-                        refTable.AppendRow(referralData);
+                        refTable.AppendRow(referrerData);
                     }
                 }
             }
@@ -655,7 +655,7 @@ namespace ImportAndMergeFendavexDatabases
 
                     ProviderData provData =
                         kvp.Key;
-                    List<ProviderPracticeData> provPracDatum =
+                    List<ProviderPracticeData> provPracDatas =
                         kvp.Value;
 
                     int oldProvId =
@@ -677,7 +677,7 @@ namespace ImportAndMergeFendavexDatabases
 
                     newProvData.Add(setProvDat);
 
-                    foreach (ProviderPracticeData provPracDat in provPracDatum)
+                    foreach (ProviderPracticeData provPracDat in provPracDatas)
                     {
                         ProviderPracticeData setProvPracDatum =
                             provPracDat;
@@ -709,18 +709,18 @@ namespace ImportAndMergeFendavexDatabases
 
                 foreach (ProviderScheduleData setSchDatum in provSchedules)
                 {
-                    int eProveId =
+                    int eProvId =
                         (int) setSchDatum.ProviderId;
 
                     // Schedules whose provider is not in the source provider table are dropped.
                     // Only providers kept after the split are copied.
-                    if (!provIndexMap.ContainsKey(eProveId))
+                    if (!provIndexMap.ContainsKey(eProvId))
                     {
                         continue;
                     }
 
                     int nProvId =
-                        provIndexMap[eProveId];
+                        provIndexMap[eProvId];
 
                     ProviderScheduleData copySch =
                         setSchDatum;
@@ -740,10 +740,10 @@ namespace ImportAndMergeFendavexDatabases
                 var newAppointments =
                     new List<PatientAppointmentData>();
 
-                foreach (PatientAppointmentData newAppDatum in patAppointments)
+                foreach (PatientAppointmentData setAppDatum in patAppointments)
                 {
                     int eProvId =
-                        (int) newAppDatum.ProviderId;
+                        (int) setAppDatum.ProviderId;
 
                     if (!provIndexMap.ContainsKey(eProvId))
                     {
@@ -754,7 +754,7 @@ namespace ImportAndMergeFendavexDatabases
                         provIndexMap[eProvId];
 
                     int ePatId =
-                        (int) newAppDatum.PatientId;
+                        (int) setAppDatum.PatientId;
 
                     // Appointments are copied only when both the provider and the patient map
                     // across.
@@ -777,7 +777,7 @@ namespace ImportAndMergeFendavexDatabases
                     }
 
                     PatientAppointmentData copyApp =
-                        newAppDatum;
+                        setAppDatum;
                     copyApp.ProviderId =
                         nProvId;
                     copyApp.PatientId =
@@ -821,17 +821,17 @@ namespace ImportAndMergeFendavexDatabases
 
                 foreach (ReferrerData refDat in referrers)
                 {
-                    long oldRefeId =
+                    long oldRefId =
                         refDat.Index;
                     // Referrers are shifted by the highest destination referrer index in the same
                     // way as providers. For example, with a maximum of 40, source referrer 5
                     // becomes 45.
                     int newRefId =
-                        (int) oldRefeId + maxReferrerId;
+                        (int) oldRefId + maxReferrerId;
 
                     // Add throws on a repeated source referrer index, which ends the run in the
                     // outer catch.
-                    referrerIdMap.Add((int) oldRefeId,
+                    referrerIdMap.Add((int) oldRefId,
                                       newRefId);
 
                     ReferrerData copy =
@@ -856,17 +856,17 @@ namespace ImportAndMergeFendavexDatabases
                     int newProviderId =
                         provIndexMap[oldProviderId];
 
-                    int oldPatienId =
+                    int oldPatientId =
                         (int) setRefDat.PatientId;
 
-                    if (!mapPatientMatches.ContainsKey(oldPatienId))
+                    if (!mapPatientMatches.ContainsKey(oldPatientId))
                     {
                         // must have been an empty ID. ignore it.
                         continue;
                     }
 
-                    int newPatienId =
-                        mapPatientMatches[oldPatienId];
+                    int newPatientId =
+                        mapPatientMatches[oldPatientId];
 
                     long setReferrerId =
                         setRefDat.ReferrerId;
@@ -894,7 +894,7 @@ namespace ImportAndMergeFendavexDatabases
                     copy.Id =
                         newRefId;
                     copy.PatientId =
-                        newPatienId;
+                        newPatientId;
                     copy.ProviderId =
                         newProviderId;
                     copy.ReferrerId =
@@ -917,15 +917,15 @@ namespace ImportAndMergeFendavexDatabases
                     new Dictionary<PatientLetterExtendedData,
                             string>();
 
-                foreach (LetterData ltDat1 in letters)
+                foreach (LetterData ltDat in letters)
                 {
                     int oldPatId =
-                        (int) ltDat1.Id;
+                        (int) ltDat.Id;
 
                     // Letter paths resolve against the active dataset's folders, so the file has
                     // to be found while the source folders are active.
                     string fullPath =
-                        Letter.GetFullPath(ltDat1.Filename);
+                        Letter.GetFullPath(ltDat.Filename);
 
                     // Letter rows whose file is missing are left out entirely.
                     if (!File.Exists(fullPath))
@@ -937,7 +937,7 @@ namespace ImportAndMergeFendavexDatabases
                         Path.GetExtension(fullPath);
 
                     bool isReview =
-                        Letter.GetIsReviewLetter(ltDat1);
+                        Letter.GetIsReviewLetter(ltDat);
 
                     string templateCode =
                         Letter.GetLetterCode(fullPath);
@@ -951,7 +951,7 @@ namespace ImportAndMergeFendavexDatabases
                     var extendedData =
                         new PatientLetterExtendedData();
                     extendedData.LetterData =
-                        ltDat1;
+                        ltDat;
                     extendedData.IsReviewLetter =
                         isReview;
                     extendedData.TemplateCode =
@@ -991,24 +991,24 @@ namespace ImportAndMergeFendavexDatabases
                          in
                          lettersToFilenames)
                 {
-                    PatientLetterExtendedData drec =
+                    PatientLetterExtendedData extendedData =
                         kvp.Key;
-                    LetterData ltDat1 =
-                        drec.LetterData;
+                    LetterData ltDat =
+                        extendedData.LetterData;
                     int oldPatId =
-                        (int) ltDat1.Id;
+                        (int) ltDat.Id;
                     string templateCode =
-                        drec.TemplateCode;
+                        extendedData.TemplateCode;
                     bool isReview =
-                        drec.IsReviewLetter;
+                        extendedData.IsReviewLetter;
                     // The letter's date and time are combined and passed by ref to the filename
                     // generator, which may change the value.
-                    DateTime circum =
-                        ltDat1.Date.ToDateTime()
-                              .Add(ltDat1.Time);
+                    DateTime ltDateTime =
+                        ltDat.Date.ToDateTime()
+                              .Add(ltDat.Time);
 
                     int oldProvId =
-                        (int) ltDat1.ProviderId;
+                        (int) ltDat.ProviderId;
                     int newProvId;
 
                     // A letter is written only when its provider, patient and referrer all map
@@ -1024,7 +1024,7 @@ namespace ImportAndMergeFendavexDatabases
                     }
 
                     int oldPatId1 =
-                        (int) ltDat1.PatientId;
+                        (int) ltDat.PatientId;
                     int newPatId;
 
                     if (mapPatientMatches.ContainsKey(oldPatId1))
@@ -1038,7 +1038,7 @@ namespace ImportAndMergeFendavexDatabases
                     }
 
                     long refId =
-                        ltDat1.ReferrerId;
+                        ltDat.ReferrerId;
                     int newRefId;
 
                     if (referrerIdMap.ContainsKey((int) refId))
@@ -1051,29 +1051,29 @@ namespace ImportAndMergeFendavexDatabases
                         continue;
                     }
 
-                    var ltcpy =
-                        ltDat1;
+                    var copy =
+                        ltDat;
                     // The id is cleared rather than offset, as it is for scans.
-                    ltcpy.Id =
+                    copy.Id =
                         0;
-                    ltcpy.PatientId =
+                    copy.PatientId =
                         newPatId;
-                    ltcpy.ProviderId =
+                    copy.ProviderId =
                         newProvId;
-                    ltcpy.ReferrerId =
+                    copy.ReferrerId =
                         newRefId;
 
-                    string filenameExt =
+                    string tempFileExt =
                         kvp.Value;
                     string ext =
-                        Path.GetExtension(filenameExt);
+                        Path.GetExtension(tempFileExt);
 
                     string newFilename =
                         Letters.GenerateFilename(newPatId,
                                                  newProvId,
                                                  templateCode,
                                                  isReview,
-                                                 ref circum);
+                                                 ref ltDateTime);
                     // When the generated name has no extension, the original file's extension is
                     // kept.
                     if (String.IsNullOrWhiteSpace(Path.GetExtension(newFilename)))
@@ -1084,13 +1084,13 @@ namespace ImportAndMergeFendavexDatabases
                     }
                     // The file goes under the new name before the row records it, so the appended
                     // row points at a file that exists.
-                    File.Move(filenameExt,
+                    File.Move(tempFileExt,
                               newFilename);
 
-                    Letter.SetFilename(ref ltcpy,
+                    Letter.SetFilename(ref copy,
                                        newFilename);
 
-                    newLetters.Add(ltcpy);
+                    newLetters.Add(copy);
                 }
 
                 AppendNewLetters(newLetters);
@@ -1104,12 +1104,12 @@ namespace ImportAndMergeFendavexDatabases
                 var scansToFilenames =
                     new Dictionary<PatientBlobData, string>();
 
-                foreach (PatientBlobData blbDat1 in scans)
+                foreach (PatientBlobData blbDat in scans)
                 {
                     // As with letters, the scan path depends on the active folders, so the file is
                     // moved out to temp while the source is active.
                     string fullPath =
-                        PatientBlob.GetFullPath(blbDat1);
+                        PatientBlob.GetFullPath(blbDat);
 
                     if (!File.Exists(fullPath))
                     {
@@ -1135,7 +1135,7 @@ namespace ImportAndMergeFendavexDatabases
                         continue;
                     }
 
-                    scansToFilenames.Add(blbDat1,
+                    scansToFilenames.Add(blbDat,
                                          tempFileExt);
                 }
 
