@@ -11,8 +11,6 @@ namespace ImportAndMergeFendavexDatabases
     using APS.Objects.Tables;
     using APS.Utilities;
 
-    using ParadoxTables = APS.Objects.ParadoxTables;
-
     #endregion
 
     internal class Program
@@ -465,12 +463,10 @@ namespace ImportAndMergeFendavexDatabases
                 // again in step 8, after the split may have changed the source.
                 Dictionary<ProviderData, List<ProviderPracticeData>> sourceProvDat =
                     ReadProviderPractices();
-                var provTest =
-                    sourceProvDat.Count() > 1;
                 // The split dialog is shown only when there is more than one source provider. A
                 // cancel is reported, but the merge goes on with whatever providers the source
                 // holds.
-                if (provTest)
+                if (sourceProvDat.Count() > 1)
                 {
                     var splitProv = new SplitProvider2.Form1();
                     if (splitProv.ShowDialog() != DialogResult.OK)
@@ -486,10 +482,7 @@ namespace ImportAndMergeFendavexDatabases
                 Dictionary<PatientMatchData, List<int>> sourcePats =
                     ReadPatientMatchData();
                 int sourceMaxId =
-                    sourcePats.Max(// ReSharper disable PossibleMultipleEnumeration
-                                   kvp => kvp.Value.Max()
-                                   // ReSharper restore PossibleMultipleEnumeration
-                                  );
+                    sourcePats.Max(kvp => kvp.Value.Max());
 
                 MoveFolders.ToSource();
                 Console.WriteLine(@"Step 3. Read the destination patients in to memory.");
@@ -498,10 +491,7 @@ namespace ImportAndMergeFendavexDatabases
                 Dictionary<PatientMatchData, List<int>> destPats =
                     ReadPatientMatchData(false);
                 int destMaxId =
-                    destPats.Max(// ReSharper disable PossibleMultipleEnumeration
-                                 kvp => kvp.Value.Max()
-                                 // ReSharper restore PossibleMultipleEnumeration
-                                );
+                    destPats.Max(kvp => kvp.Value.Max());
 
                 MoveFolders.ToDestination();
                 Console.WriteLine(@"Step 4. Mapping source and destination matching patients.");
@@ -519,8 +509,7 @@ namespace ImportAndMergeFendavexDatabases
                     PatientMatchData pmd = kvp.Key;
                     List<int> patIds = kvp.Value;
 
-                    List<int> destMatches =
-                        new List<int>();
+                    List<int> destMatches;
 
                     // Zero in the map means the patient has no match yet. Step 6 replaces every
                     // zero with a new id.
@@ -541,13 +530,11 @@ namespace ImportAndMergeFendavexDatabases
                         ++totalMatches;
                     }
 
-                    // ReSharper disable PossibleMultipleEnumeration
                     foreach (int patId in patIds)
                     {
                         mapPatientMatches[patId] =
                             matchedPatId;
                     }
-                    // ReSharper restore PossibleMultipleEnumeration
                 }
 
                 Console.WriteLine(@"Step 5. Reading the source patient data not in the destination.");
@@ -651,7 +638,7 @@ namespace ImportAndMergeFendavexDatabases
                     in
                     sourceProvDat.ToList())
                 {
-                    // moving from the memory datasets to disk by AppendAll at the end.
+                    // Built in memory, written to disk by AppendNewProviderPractices at the end.
 
                     ProviderData provData =
                         kvp.Key;
@@ -670,12 +657,10 @@ namespace ImportAndMergeFendavexDatabases
                     provIndexMap[oldProvId] =
                         newProvIndex;
 
-                    ProviderData setProvDat =
-                        provData;
-                    setProvDat.Index =
+                    provData.Index =
                         newProvIndex;
 
-                    newProvData.Add(setProvDat);
+                    newProvData.Add(provData);
 
                     foreach (ProviderPracticeData provPracDat in provPracDatas)
                     {
@@ -919,9 +904,6 @@ namespace ImportAndMergeFendavexDatabases
 
                 foreach (LetterData ltDat in letters)
                 {
-                    int oldPatId =
-                        (int) ltDat.Id;
-
                     // Letter paths resolve against the active dataset's folders, so the file has
                     // to be found while the source folders are active.
                     string fullPath =
@@ -995,8 +977,6 @@ namespace ImportAndMergeFendavexDatabases
                         kvp.Key;
                     LetterData ltDat =
                         extendedData.LetterData;
-                    int oldPatId =
-                        (int) ltDat.Id;
                     string templateCode =
                         extendedData.TemplateCode;
                     bool isReview =
@@ -1023,14 +1003,14 @@ namespace ImportAndMergeFendavexDatabases
                         continue;
                     }
 
-                    int oldPatId1 =
+                    int oldPatId =
                         (int) ltDat.PatientId;
                     int newPatId;
 
-                    if (mapPatientMatches.ContainsKey(oldPatId1))
+                    if (mapPatientMatches.ContainsKey(oldPatId))
                     {
                         newPatId =
-                            mapPatientMatches[oldPatId1];
+                            mapPatientMatches[oldPatId];
                     }
                     else
                     {
@@ -1051,16 +1031,14 @@ namespace ImportAndMergeFendavexDatabases
                         continue;
                     }
 
-                    var copy =
-                        ltDat;
                     // The id is cleared rather than offset, as it is for scans.
-                    copy.Id =
+                    ltDat.Id =
                         0;
-                    copy.PatientId =
+                    ltDat.PatientId =
                         newPatId;
-                    copy.ProviderId =
+                    ltDat.ProviderId =
                         newProvId;
-                    copy.ReferrerId =
+                    ltDat.ReferrerId =
                         newRefId;
 
                     string tempFileExt =
@@ -1087,10 +1065,10 @@ namespace ImportAndMergeFendavexDatabases
                     File.Move(tempFileExt,
                               newFilename);
 
-                    Letter.SetFilename(ref copy,
+                    Letter.SetFilename(ref ltDat,
                                        newFilename);
 
-                    newLetters.Add(copy);
+                    newLetters.Add(ltDat);
                 }
 
                 AppendNewLetters(newLetters);
