@@ -5,7 +5,7 @@ namespace ImportAndMergeFendavexDatabases.Tests
     using APS.Objects.ParadoxTables;
 
     /// <summary>
-    /// One merge of a source into a destination, each job given more than one item and a harmless
+    /// One merge of a source into a destination, each step given more than one item and a harmless
     /// mistake, with one source provider so that the split dialog does not open.
     /// </summary>
     public class MergeFixture : IDisposable

@@ -7,7 +7,7 @@ namespace ImportAndMergeFendavexDatabases.Tests
     using Xunit;
 
     /// <summary>
-    /// What each job of the merge left in the destination.
+    /// What each step of the merge left in the destination.
     /// </summary>
     public class MergeTests : IClassFixture<MergeFixture>
     {
